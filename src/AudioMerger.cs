@@ -839,6 +839,47 @@ namespace Mp3Announcer
     }
 
     /// <summary>
+    /// Gain rises linearly from 0 to 1 over the first fadeInSeconds and falls from 1 to 0 over the
+    /// last fadeOutSeconds before durationSeconds. Position is counted in frames, so all channels
+    /// of a frame get the same gain. A fade of 0 leaves that end untouched.
+    /// </summary>
+    internal class TrackFaderSampleProvider : ISampleProvider
+    {
+        private readonly ISampleProvider source;
+        private readonly long totalFrames;
+        private readonly long fadeInFrames;
+        private readonly long fadeOutFrames;
+        private long samplesRead;
+
+        public TrackFaderSampleProvider(ISampleProvider source, double durationSeconds, double fadeInSeconds, double fadeOutSeconds)
+        {
+            this.source = source;
+            int sampleRate = source.WaveFormat.SampleRate;
+            this.totalFrames = (long)(durationSeconds * sampleRate);
+            this.fadeInFrames = (long)(fadeInSeconds * sampleRate);
+            this.fadeOutFrames = (long)(fadeOutSeconds * sampleRate);
+            this.WaveFormat = source.WaveFormat;
+        }
+
+        public WaveFormat WaveFormat { get; }
+
+        public int Read(float[] buffer, int offset, int count)
+        {
+            int read = source.Read(buffer, offset, count);
+            for (int i = 0; i < read; i++)
+            {
+                long frame = samplesRead++ / WaveFormat.Channels;
+                float gain = 1f;
+                if (frame < fadeInFrames) gain = (float)frame / fadeInFrames;
+                long framesLeft = totalFrames - frame;
+                if (fadeOutFrames > 0 && framesLeft < fadeOutFrames) gain = Math.Min(gain, Math.Max(0f, (float)framesLeft / fadeOutFrames));
+                buffer[offset + i] *= gain;
+            }
+            return read;
+        }
+    }
+
+    /// <summary>
     /// Limits output to a duration counted in interleaved samples. The count is an int, so at 44.1
     /// kHz stereo it covers up to about 24,347 s (2,147,483,647 / 88,200).
     /// </summary>

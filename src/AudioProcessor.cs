@@ -154,6 +154,8 @@ namespace Mp3Announcer
 
                     double totalDuration = mp3Reader.TotalTime.TotalSeconds;
                     int sampleRate = mp3Reader.WaveFormat.SampleRate;
+                    // A WAV export with a chosen sample rate is resampled to it.
+                    if (config.ExportFormat == 2 && config.Mp3SampleRate > 0) sampleRate = config.Mp3SampleRate;
                     // SmallSpeakerMode 强制设置为单声道
                     int channels = config.SmallSpeakerMode ? 1 : mp3Reader.WaveFormat.Channels;
                     
@@ -247,8 +249,10 @@ namespace Mp3Announcer
 
                     // 转换位深到 WaveProvider 供 WaveFileWriter 使用
                     IWaveProvider finalWaveProvider;
-                    // Output bit depth follows the input. 24 stays 24-bit PCM, 32 becomes 32-bit
-                    // IEEE float, and everything else becomes 16-bit PCM.
+                    // Output bit depth follows the input, or the WAV bit depth setting for a WAV
+                    // export. 24 stays 24-bit PCM, 32 becomes 32-bit IEEE float, and everything
+                    // else becomes 16-bit PCM.
+                    if (config.ExportFormat == 2) inputBits = GetTargetWavBitDepth(config);
                     if (inputBits == 24) finalWaveProvider = new SampleToWaveProvider24(mainMixerProvider);
                     else if (inputBits == 32) finalWaveProvider = new SampleToWaveProvider(mainMixerProvider);
                     else finalWaveProvider = new SampleToWaveProvider16(mainMixerProvider);

@@ -13,7 +13,6 @@ using System.Diagnostics;
 using ManagedBass;
 using ManagedBass.Fx;
 using NAudio.Wave;
-using NAudio.CoreAudioApi;
 
 namespace Mp3Announcer
 {
@@ -78,6 +77,8 @@ namespace Mp3Announcer
             // Sort mode starts at the first entry. With no selection, index -1 would make
             // btnTFSort sort by time, newest first.
             if (cmbTFSort.Items.Count > 0) cmbTFSort.SelectedIndex = 0;
+            // Split mode starts at minutes, as lblSplitValue says; index -1 would split into parts.
+            if (cmbSplitMode.Items.Count > 0) cmbSplitMode.SelectedIndex = 0;
         }
 
         // ==========================================
@@ -1487,9 +1488,14 @@ namespace Mp3Announcer
                     filePrefix = filePrefix.Replace(c, '_');
                 }
 
-                // The duration stays 0 here. The mode 1 branch below adds a spoken duration only
-                // for a positive value.
+                // Only the mode 1 branch below speaks this duration; mode 0 measures it while
+                // processing.
                 double inputDurationSeconds = 0;
+                if (config.AnnounceDuration && config.GenerationMode == 1)
+                {
+                    try { using (var reader = new MediaFoundationReader(inputFile)) inputDurationSeconds = reader.TotalTime.TotalSeconds; }
+                    catch { }
+                }
 
                 processArgsList.Add(new ProcessItemArgs
                 {
