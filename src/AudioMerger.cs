@@ -303,6 +303,7 @@ namespace Mp3Announcer
             mixer.ReadFully = true;
 
             double currentTime = 0;
+            double totalDuration = 0;
             for (int i = 0; i < providers.Count; i++)
             {
                 var p = providers[i];
@@ -315,13 +316,14 @@ namespace Mp3Announcer
                 var offset = new NAudio.Wave.SampleProviders.OffsetSampleProvider(faded) { DelayBy = TimeSpan.FromSeconds(currentTime) };
 
                 mixer.AddMixerInput(offset);
+                // The output ends where the latest-ending track ends.
+                totalDuration = Math.Max(totalDuration, currentTime + actualDur);
                 // Tracks of 10 s and 8 s with a 3 s crossfade put the second start at 7 s. The
                 // running start is floored at zero when short tracks push it negative.
                 currentTime += actualDur - crossfadeSeconds;
                 if (currentTime < 0) currentTime = 0;
             }
-            
-            double totalDuration = currentTime + actualDurations[actualDurations.Count - 1];
+
             // The mixer never ends by itself, so the output is cut to this length.
             return new TakeSampleProvider(mixer, TimeSpan.FromSeconds(totalDuration));
         }
