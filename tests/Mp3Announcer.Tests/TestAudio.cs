@@ -162,7 +162,7 @@ namespace Mp3Announcer.Tests
                     }
                 }
             };
-            owner.FormClosed += (s, e) => timer.Dispose();
+            owner.Disposed += (s, e) => timer.Dispose();
             timer.Start();
             return captions;
         }

@@ -1,0 +1,57 @@
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Mp3Announcer.Tests
+{
+    public class WindowTests
+    {
+        [Fact]
+        public void SettingsDialogListsVoicesAndSavesChoices()
+        {
+            TestAudio.Settings();
+            TestAudio.WithMainWindow(form =>
+            {
+                var errors = TestAudio.AnswerDialogs(form, DialogResult.OK);
+                using (var settings = new FormSettings())
+                {
+                    settings.Show();
+                    var voices = TestAudio.Field<ComboBox>(settings, "cmbVoices");
+                    Assert.StartsWith("Chinese_(Mandarin", voices.Text);
+                    TestAudio.Call(settings, "btnPreviewVoice_Click", null, null);
+
+                    TestAudio.Field<ComboBox>(settings, "cmbExportFormat").SelectedIndex = 2;
+                    TestAudio.Field<ComboBox>(settings, "cmbQualityParam").SelectedIndex = 1;
+                    TestAudio.Field<ComboBox>(settings, "cmbSampleRate").SelectedIndex = 1;
+                    TestAudio.Field<ComboBox>(settings, "cmbAnnouncementPreset").SelectedIndex = 4;
+                    TestAudio.Call(settings, "btnSave_Click", null, null);
+                }
+                Assert.Empty(errors);
+            });
+            var config = ConfigManager.Current;
+            Assert.Equal((2, 1, 22050, "{FileSeq} {FileName}"), (config.ExportFormat, config.WavBitDepth, config.Mp3SampleRate, config.AnnouncementTemplate));
+            Assert.Contains("\"WavBitDepth\": 1", File.ReadAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "config.json")));
+        }
+
+        [Fact]
+        public void ClearTaskFilesDeletesTheOutputsAndAboutShowsItself()
+        {
+            TestAudio.Settings();
+            string output = TestAudio.Tone(Path.Combine(TestAudio.NewFolder(), "001 a.wav"), 0.2);
+            TestAudio.WithMainWindow(form =>
+            {
+                var captions = TestAudio.AnswerDialogs(form, DialogResult.Yes);
+                var lvProcessed = TestAudio.Field<ListView>(form, "lvProcessed");
+                lvProcessed.Items.Add(new ListViewItem(new[] { "001 a.wav", "成功", output }) { Tag = output });
+
+                TestAudio.Call(form, "menuItemClearTaskFiles_Click", null, null);
+                Assert.False(File.Exists(output));
+                Assert.Empty(lvProcessed.Items);
+                Assert.Equal("已删除 1 个文件", TestAudio.Field<ToolStripStatusLabel>(form, "lblStatus").Text);
+
+                TestAudio.Call(form, "menuItemAbout_Click", null, null);
+                Assert.Equal(new[] { "确认删除", "关于" }, captions);
+            });
+        }
+    }
+}
