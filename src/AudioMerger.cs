@@ -894,6 +894,8 @@ namespace Mp3Announcer
         {
             this.source = source;
             this.samplesToRead = (int)(duration.TotalSeconds * source.WaveFormat.SampleRate * source.WaveFormat.Channels);
+            // Whole frames only, so the output never ends in a partial sample frame.
+            this.samplesToRead -= this.samplesToRead % source.WaveFormat.Channels;
             this.WaveFormat = source.WaveFormat;
         }
 

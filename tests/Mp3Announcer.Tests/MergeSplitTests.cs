@@ -12,22 +12,22 @@ namespace Mp3Announcer.Tests
         {
             TestAudio.Settings();
             string dir = TestAudio.NewFolder();
-            string first = TestAudio.Tone(Path.Combine(dir, "a.mp3"), 6, 440);
-            string second = TestAudio.Tone(Path.Combine(dir, "b.wav"), 6, 1000);
+            string first = TestAudio.Tone(Path.Combine(dir, "a.mp3"), 5, 440);
+            string second = TestAudio.Tone(Path.Combine(dir, "b.flac"), 4, 1000);
             string output = Path.Combine(dir, "merged.flac");
 
             await AudioMerger.MergeAudioAsync(new[] { first, second }.ToList(), output, 2);
 
             Assert.Equal("flac", TestAudio.Run("soxi", $"-t \"{output}\""));
             var samples = TestAudio.Samples(output, out int rate);
-            // 6 s + 6 s overlapping by 3 s.
-            Assert.Equal(9.0, samples.Length / (double)rate, 0);
-            double solo = TestAudio.Rms(samples, rate, 1, 1);
+            // 5 s + 4 s overlapping by 3 s.
+            Assert.Equal(6.0, samples.Length / (double)rate, 1);
+            double solo = TestAudio.Rms(samples, rate, 0.5, 1);
             // Midway through the overlap each track is at half gain, so the sum is quieter than
             // either track alone; without fades it would be louder.
-            double overlap = TestAudio.Rms(samples, rate, 4.25, 0.5);
+            double overlap = TestAudio.Rms(samples, rate, 3.25, 0.5);
             Assert.InRange(overlap / solo, 0.55, 0.85);
-            Assert.InRange(TestAudio.Rms(samples, rate, 8, 0.9) / solo, 0.9, 1.1);
+            Assert.InRange(TestAudio.Rms(samples, rate, 5.2, 0.7) / solo, 0.9, 1.1);
         }
 
         [Fact]

@@ -61,6 +61,29 @@ namespace Mp3Announcer.Tests
         }
 
         [Fact]
+        public void AnnouncementPreviewSpeaksBeforeItPlays()
+        {
+            TestAudio.Settings().AnnounceDuration = true;
+            string tone = TestAudio.Tone(Path.Combine(TestAudio.NewFolder(), "第一首.wav"), 20);
+            var player = AudioPlayer.Instance;
+
+            TestAudio.WithMainWindow(form =>
+            {
+                var lvPending = TestAudio.Field<ListView>(form, "lvPending");
+                TestAudio.Call(form, "AddFilesToList", new[] { tone }, null);
+                Assert.StartsWith("报幕预览模式已开启", Key(form, Keys.Control | Keys.Shift | Keys.V));
+                Assert.EndsWith("第一首，时长：二十秒", (string)TestAudio.Call(form, "GeneratePreviewText", lvPending.Items[0]));
+
+                // Selecting a row starts the preview: the announcement is spoken, then the file plays.
+                lvPending.Items[0].Selected = true;
+                Assert.False(player.IsPlaying);
+                TestAudio.Pump(() => player.IsPlaying, 10000);
+                Key(form, Keys.Control | Keys.Shift | Keys.V);
+                Assert.False(player.IsPlaying);
+            });
+        }
+
+        [Fact]
         public void PlaybackStopsAtTheEndAndSpeedShortensIt()
         {
             string clip = TestAudio.Tone(Path.Combine(TestAudio.NewFolder(), "clip.mp3"), 1);
