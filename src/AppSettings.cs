@@ -10,8 +10,8 @@ namespace Mp3Announcer
     public class AppSettings
     {
         /// <summary>
-        /// The audio code only checks for 2, and only to choose the WAV bit depth. The actual
-        /// output format follows the output file's extension.
+        /// The audio code only checks for 2, and only to choose the WAV bit depth and sample
+        /// rate. The actual output format follows the output file's extension.
         /// </summary>
         public int ExportFormat { get; set; } = 0; // 2: WAV
         public int FileNamingFormat { get; set; } = 0;

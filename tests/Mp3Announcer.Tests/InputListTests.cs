@@ -76,7 +76,7 @@ namespace Mp3Announcer.Tests
             string[] files = new[] { "1.wav", "sub/2.wav" }.Select(f => TestAudio.Tone(Path.Combine(dir, f), 0.2)).ToArray();
             TestAudio.WithMainWindow(form =>
             {
-                var captions = TestAudio.AnswerDialogs(form, DialogResult.Yes);
+                var captions = TestAudio.AnswerDialogs(form, DialogResult.Yes).Captions;
                 var btnStartCopy = TestAudio.Field<Button>(form, "btnStartCopy");
                 TestAudio.Call(form, "AddFilesToList", files, dir);
                 TestAudio.Field<TextBox>(form, "txtCopyTarget").Text = target;

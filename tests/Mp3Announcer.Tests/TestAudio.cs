@@ -143,13 +143,20 @@ namespace Mp3Announcer.Tests
             if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
-        /// <summary>
-        /// Answers every modal dialog (message boxes, confirmations) with the given result, as a
-        /// user clicking it would, and records their captions.
-        /// </summary>
-        public static List<string> AnswerDialogs(Form owner, DialogResult answer)
+        public class Dialogs
         {
-            var captions = new List<string>();
+            public DialogResult Answer;
+            public string Typed;
+            public readonly List<string> Captions = new List<string>();
+        }
+
+        /// <summary>
+        /// Answers every modal dialog (message boxes, confirmations, input boxes) with Answer and
+        /// the Typed text, as a user would, and records their captions.
+        /// </summary>
+        public static Dialogs AnswerDialogs(Form owner, DialogResult answer)
+        {
+            var dialogs = new Dialogs { Answer = answer };
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
@@ -157,14 +164,15 @@ namespace Mp3Announcer.Tests
                 {
                     if (f != owner && f.Modal && f.Visible)
                     {
-                        captions.Add(f.Text);
-                        f.DialogResult = answer;
+                        dialogs.Captions.Add(f.Text);
+                        foreach (var box in f.Controls.OfType<TextBox>()) box.Text = dialogs.Typed ?? box.Text;
+                        f.DialogResult = dialogs.Answer;
                     }
                 }
             };
             owner.Disposed += (s, e) => timer.Dispose();
             timer.Start();
-            return captions;
+            return dialogs;
         }
     }
 }

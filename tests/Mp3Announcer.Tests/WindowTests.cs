@@ -12,7 +12,7 @@ namespace Mp3Announcer.Tests
             TestAudio.Settings();
             TestAudio.WithMainWindow(form =>
             {
-                var errors = TestAudio.AnswerDialogs(form, DialogResult.OK);
+                var dialogs = TestAudio.AnswerDialogs(form, DialogResult.OK);
                 using (var settings = new FormSettings())
                 {
                     settings.Show();
@@ -26,7 +26,7 @@ namespace Mp3Announcer.Tests
                     TestAudio.Field<ComboBox>(settings, "cmbAnnouncementPreset").SelectedIndex = 4;
                     TestAudio.Call(settings, "btnSave_Click", null, null);
                 }
-                Assert.Empty(errors);
+                Assert.Empty(dialogs.Captions);
             });
             var config = ConfigManager.Current;
             Assert.Equal((2, 1, 22050, "{FileSeq} {FileName}"), (config.ExportFormat, config.WavBitDepth, config.Mp3SampleRate, config.AnnouncementTemplate));
@@ -34,23 +34,31 @@ namespace Mp3Announcer.Tests
         }
 
         [Fact]
-        public void ClearTaskFilesDeletesTheOutputsAndAboutShowsItself()
+        public void RenameAndClearTaskFilesActOnTheOutputsAndAboutShowsItself()
         {
             TestAudio.Settings();
             string output = TestAudio.Tone(Path.Combine(TestAudio.NewFolder(), "001 a.wav"), 0.2);
             TestAudio.WithMainWindow(form =>
             {
-                var captions = TestAudio.AnswerDialogs(form, DialogResult.Yes);
+                var dialogs = TestAudio.AnswerDialogs(form, DialogResult.OK);
+                dialogs.Typed = "002 b";
                 var lvProcessed = TestAudio.Field<ListView>(form, "lvProcessed");
-                lvProcessed.Items.Add(new ListViewItem(new[] { "001 a.wav", "成功", output }) { Tag = output });
+                lvProcessed.Items.Add(new ListViewItem(new[] { "001 a.wav", "成功", output }) { Tag = output, Selected = true });
+
+                TestAudio.Call(form, "HandleListViewShortcuts", lvProcessed, new KeyEventArgs(Keys.F2));
+                string renamed = Path.Combine(Path.GetDirectoryName(output), "002 b.wav");
+                Assert.True(File.Exists(renamed) && !File.Exists(output));
+                Assert.Equal(("002 b.wav", renamed), (lvProcessed.Items[0].Text, lvProcessed.Items[0].Tag));
+
+                dialogs.Answer = DialogResult.Yes;
 
                 TestAudio.Call(form, "menuItemClearTaskFiles_Click", null, null);
-                Assert.False(File.Exists(output));
+                Assert.False(File.Exists(renamed));
                 Assert.Empty(lvProcessed.Items);
                 Assert.Equal("已删除 1 个文件", TestAudio.Field<ToolStripStatusLabel>(form, "lblStatus").Text);
 
                 TestAudio.Call(form, "menuItemAbout_Click", null, null);
-                Assert.Equal(new[] { "确认删除", "关于" }, captions);
+                Assert.Equal(new[] { "重命名", "确认删除", "关于" }, dialogs.Captions);
             });
         }
     }
