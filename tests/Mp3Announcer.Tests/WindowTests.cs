@@ -34,7 +34,7 @@ namespace Mp3Announcer.Tests
         }
 
         [Fact]
-        public void RenameAndClearTaskFilesActOnTheOutputsAndAboutShowsItself()
+        public void RenameCopyAndClearTaskFilesActOnTheOutputsAndAboutShowsItself()
         {
             TestAudio.Settings();
             string output = TestAudio.Tone(Path.Combine(TestAudio.NewFolder(), "001 a.wav"), 0.2);
@@ -49,6 +49,12 @@ namespace Mp3Announcer.Tests
                 string renamed = Path.Combine(Path.GetDirectoryName(output), "002 b.wav");
                 Assert.True(File.Exists(renamed) && !File.Exists(output));
                 Assert.Equal(("002 b.wav", renamed), (lvProcessed.Items[0].Text, lvProcessed.Items[0].Tag));
+
+                // Ctrl+C on the processed list, then Ctrl+V on the input list, hands the file over.
+                var lvPending = TestAudio.Field<ListView>(form, "lvPending");
+                TestAudio.Call(form, "HandleListViewShortcuts", lvProcessed, new KeyEventArgs(Keys.Control | Keys.C));
+                TestAudio.Call(form, "HandleListViewShortcuts", lvPending, new KeyEventArgs(Keys.Control | Keys.V));
+                Assert.Equal(renamed, lvPending.Items[0].SubItems[1].Text);
 
                 dialogs.Answer = DialogResult.Yes;
 
