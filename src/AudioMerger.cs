@@ -323,7 +323,7 @@ namespace Mp3Announcer
                 currentTime += actualDur - crossfadeSeconds;
                 if (currentTime < 0) currentTime = 0;
             }
-
+            
             // The mixer never ends by itself, so the output is cut to this length.
             return new TakeSampleProvider(mixer, TimeSpan.FromSeconds(totalDuration));
         }
