@@ -86,14 +86,15 @@ namespace Mp3Announcer.Tests
         [Fact]
         public void PlaybackStopsAtTheEndAndSpeedShortensIt()
         {
-            string clip = TestAudio.Tone(Path.Combine(TestAudio.NewFolder(), "clip.mp3"), 1);
+            string clip = TestAudio.Tone(Path.Combine(TestAudio.NewFolder(), "clip.mp3"), 2);
             var player = AudioPlayer.Instance;
             bool ended = false;
             player.PlaybackStopped += (s, e) => ended = true;
 
-            player.Speed = 2.0f;
+            player.Speed = 4.0f;
             player.PlayFile(clip);
-            TestAudio.Pump(() => ended, 900);
+            // At four times the speed, the 2 s clip ends within 1.5 s.
+            TestAudio.Pump(() => ended, 1500);
             Assert.False(player.IsPlaying);
             player.Speed = 1.0f;
         }
