@@ -65,7 +65,12 @@ namespace System.Speech.Synthesis
 
         public event EventHandler<SpeakCompletedEventArgs> SpeakCompleted;
 
-        public ReadOnlyCollection<InstalledVoice> GetInstalledVoices()
+        // The installed voices do not change while the program runs, so they are listed once.
+        private static readonly Lazy<ReadOnlyCollection<InstalledVoice>> Voices = new Lazy<ReadOnlyCollection<InstalledVoice>>(() => new SpeechSynthesizer().ListVoices());
+
+        public ReadOnlyCollection<InstalledVoice> GetInstalledVoices() => Voices.Value;
+
+        private ReadOnlyCollection<InstalledVoice> ListVoices()
         {
             var voices = new List<InstalledVoice>();
             // Columns: Pty, Language, Age/Gender, VoiceName, File, Other Languages.
