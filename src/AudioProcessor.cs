@@ -250,9 +250,10 @@ namespace Mp3Announcer
                     // 转换位深到 WaveProvider 供 WaveFileWriter 使用
                     IWaveProvider finalWaveProvider;
                     // Output bit depth follows the input, or the WAV bit depth setting for a WAV
-                    // export. 24 stays 24-bit PCM, 32 becomes 32-bit IEEE float, and everything
-                    // else becomes 16-bit PCM.
+                    // export. 24 stays 24-bit PCM, 32 becomes 32-bit IEEE float (24-bit PCM for
+                    // FLAC, which cannot encode float), and everything else becomes 16-bit PCM.
                     if (config.ExportFormat == 2) inputBits = GetTargetWavBitDepth(config);
+                    if (inputBits == 32 && outputExt == ".flac") inputBits = 24;
                     if (inputBits == 24) finalWaveProvider = new SampleToWaveProvider24(mainMixerProvider);
                     else if (inputBits == 32) finalWaveProvider = new SampleToWaveProvider(mainMixerProvider);
                     else finalWaveProvider = new SampleToWaveProvider16(mainMixerProvider);
@@ -420,8 +421,8 @@ namespace Mp3Announcer
         }
 
         /// <summary>
-        /// Same as the intro builder, but it never runs MP3Gain and reports progress only at 80 and
-        /// 100.
+        /// Same as the intro builder, but it also encodes .flac, never runs MP3Gain and reports
+        /// progress only at 80 and 100.
         /// </summary>
         public static async Task GenerateStandaloneAnnouncementAsync(string outputPath, string announcementText, AppSettings config, IProgress<int> progress = null, CancellationToken token = default)
         {
@@ -463,6 +464,10 @@ namespace Mp3Announcer
                     {
                         string args = GetLameArgs(config, mixedWavPath, outputPath, 128);
                         RunEncoder("lame.exe", args, token);
+                    }
+                    else if (Path.GetExtension(outputPath).ToLower() == ".flac")
+                    {
+                        RunEncoder("flac.exe", GetFlacArgs(config, mixedWavPath, outputPath), token);
                     }
                     else
                     {

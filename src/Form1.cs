@@ -1116,6 +1116,13 @@ namespace Mp3Announcer
                 if (System.Windows.Forms.Clipboard.ContainsFileDropList())
                 {
                     var clipboardFiles = System.Windows.Forms.Clipboard.GetFileDropList();
+                    // Files copied in another program may come only as text, one file:// URI per line.
+                    if (clipboardFiles == null)
+                    {
+                        clipboardFiles = new System.Collections.Specialized.StringCollection();
+                        clipboardFiles.AddRange(System.Windows.Forms.Clipboard.GetText().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                            .Select(l => l.StartsWith("file://") ? new Uri(l).LocalPath : l).ToArray());
+                    }
                     List<string> validFiles = new List<string>();
                     foreach (string f in clipboardFiles)
                     {
@@ -1935,10 +1942,11 @@ namespace Mp3Announcer
                         progressBar1.Value = 100;
 
                         string baseName = Path.GetFileNameWithoutExtension(fileToSplit);
-                        // Result rows are found by listing files in the target folder whose names
-                        // start with the input's base name.
+                        // Result rows are the files in the target folder named as the split names its
+                        // parts: {baseName}_Part{N}{ext}.
+                        string partPattern = "^" + System.Text.RegularExpressions.Regex.Escape(baseName + "_Part") + @"\d+" + System.Text.RegularExpressions.Regex.Escape(Path.GetExtension(fileToSplit).ToLower()) + "$";
                         foreach (var f in Directory.GetFiles(fbd.SelectedPath)
-                                                   .Where(f => Path.GetFileName(f).StartsWith(baseName))
+                                                   .Where(f => System.Text.RegularExpressions.Regex.IsMatch(Path.GetFileName(f), partPattern))
                                                    .OrderBy(f => f, StringComparer.OrdinalIgnoreCase)
                                                    .ToArray())
                         {

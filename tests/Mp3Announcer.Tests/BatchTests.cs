@@ -53,6 +53,7 @@ namespace Mp3Announcer.Tests
             config.AnnouncementTemplate = "{FileSeq}";
             string dir = TestAudio.NewFolder();
             string input = TestAudio.Tone(Path.Combine(dir, "a.wav"), 65);
+            string flacInput = TestAudio.Tone(Path.Combine(dir, "b.flac"), 1);
             string[] announcements = new string[2];
 
             for (int i = 0; i < 2; i++)
@@ -61,9 +62,11 @@ namespace Mp3Announcer.Tests
                 string outDir = TestAudio.NewFolder();
                 TestAudio.WithMainWindow(form =>
                 {
-                    StartProcessing(form, new[] { input }, dir, outDir);
+                    StartProcessing(form, new[] { input, flacInput }, dir, outDir);
                 });
                 Assert.Equal(File.ReadAllBytes(input), File.ReadAllBytes(Path.Combine(outDir, "001 a.wav")));
+                // A FLAC input's announcement is a real FLAC file.
+                TestAudio.Run("flac", $"-t \"{Path.Combine(outDir, "002_报幕.flac")}\"");
                 announcements[i] = Path.Combine(outDir, "001_报幕.wav");
             }
             // "一分五秒" makes the announcement with the duration longer.
@@ -71,7 +74,7 @@ namespace Mp3Announcer.Tests
         }
 
         [Fact]
-        public async Task WavExportTakesTheChosenBitDepthAndSampleRate()
+        public async Task WavExportTakesTheChosenBitDepthAndSampleRateAndFlacTakesFloatInputAs24Bit()
         {
             var config = TestAudio.Settings();
             config.ExportFormat = 2;
@@ -86,6 +89,12 @@ namespace Mp3Announcer.Tests
                 Assert.Equal(24, reader.WaveFormat.BitsPerSample);
                 Assert.Equal(22050, reader.WaveFormat.SampleRate);
             }
+
+            config.ExportFormat = 3;
+            string floatInput = Path.Combine(dir, "float.wav");
+            TestAudio.Run("sox", $"-n -r 44100 -c 2 -e floating-point -b 32 \"{floatInput}\" synth 1 sine 440");
+            output = await AudioProcessor.ProcessAudioAsync(floatInput, dir, config, "一", "002");
+            Assert.Equal("24", TestAudio.Run("soxi", $"-b \"{output}\""));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Mp3Announcer.Tests
@@ -63,15 +64,33 @@ namespace Mp3Announcer.Tests
         }
 
         [Fact]
-        public async Task SplitByPartsGivesEqualParts()
+        public void SplitByPartsGivesEqualPartsListedAlone()
         {
             TestAudio.Settings();
             string dir = TestAudio.NewFolder();
             string input = TestAudio.Tone(Path.Combine(dir, "t.wav"), 9);
+            string notes = Path.Combine(dir, "t_notes.txt");
+            File.WriteAllText(notes, "");
 
-            await AudioMerger.SplitAudioByPartsAsync(input, dir, 3);
+            TestAudio.WithMainWindow(form =>
+            {
+                var dialogs = TestAudio.AnswerDialogs(form, DialogResult.OK);
+                dialogs.Folder = dir;
+                TestAudio.Call(form, "AddFilesToList", new[] { input }, null);
+                TestAudio.Field<ComboBox>(form, "cmbSplitMode").SelectedIndex = 1;
+                TestAudio.Field<NumericUpDown>(form, "numSplitValue").Value = 3;
+                TestAudio.Call(form, "btnSplitStart_Click", null, null);
+                TestAudio.Pump(() => dialogs.Captions.Contains("提示"));
 
-            Assert.All(Enumerable.Range(1, 3), i => Assert.Equal(3.0, TestAudio.Seconds(Path.Combine(dir, $"t_Part{i}.wav")), 2));
+                // The source and the other file in the target folder are not results.
+                string[] parts = Enumerable.Range(1, 3).Select(i => $"t_Part{i}.wav").ToArray();
+                Assert.Equal(parts, TestAudio.Field<ListView>(form, "lvProcessed").Items.Cast<ListViewItem>().Select(i => i.Text));
+                Assert.All(parts, p => Assert.Equal(3.0, TestAudio.Seconds(Path.Combine(dir, p)), 2));
+
+                dialogs.Answer = DialogResult.Yes;
+                TestAudio.Call(form, "menuItemClearTaskFiles_Click", null, null);
+            });
+            Assert.Equal(new[] { input, notes }, Directory.GetFiles(dir).OrderBy(f => f, System.StringComparer.Ordinal));
         }
 
         [Fact]

@@ -147,12 +147,14 @@ namespace Mp3Announcer.Tests
         {
             public DialogResult Answer;
             public string Typed;
+            public string Folder;
             public readonly List<string> Captions = new List<string>();
         }
 
         /// <summary>
         /// Answers every modal dialog (message boxes, confirmations, input boxes) with Answer and
-        /// the Typed text, as a user would, and records their captions.
+        /// the Typed text, as a user would, and records their captions. A folder dialog gets
+        /// Folder, opened from My Computer down through its tree, then OK.
         /// </summary>
         public static Dialogs AnswerDialogs(Form owner, DialogResult answer)
         {
@@ -166,7 +168,19 @@ namespace Mp3Announcer.Tests
                     {
                         dialogs.Captions.Add(f.Text);
                         foreach (var box in f.Controls.OfType<TextBox>()) box.Text = dialogs.Typed ?? box.Text;
-                        f.DialogResult = dialogs.Answer;
+                        var tree = f.Controls.OfType<TreeView>().FirstOrDefault();
+                        if (tree != null && dialogs.Folder != null)
+                        {
+                            TreeNode node = tree.Nodes[0].Nodes.Cast<TreeNode>().First(n => (string)n.Tag == "MyComputer://");
+                            while ((string)node.Tag != dialogs.Folder)
+                            {
+                                node.Expand();
+                                node = node.Nodes.Cast<TreeNode>().First(n => dialogs.Folder == (string)n.Tag || dialogs.Folder.StartsWith(((string)n.Tag).TrimEnd('/') + "/"));
+                            }
+                            tree.SelectedNode = node;
+                            f.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                        }
+                        else f.DialogResult = dialogs.Answer;
                     }
                 }
             };

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -50,11 +51,21 @@ namespace Mp3Announcer.Tests
                 Assert.True(File.Exists(renamed) && !File.Exists(output));
                 Assert.Equal(("002 b.wav", renamed), (lvProcessed.Items[0].Text, lvProcessed.Items[0].Tag));
 
-                // Ctrl+C on the processed list, then Ctrl+V on the input list, hands the file over.
+                // Files copied in another program reach the clipboard as text/uri-list only. This
+                // comes first: once the program has put files on the clipboard, Mono fails to read
+                // another program's.
                 var lvPending = TestAudio.Field<ListView>(form, "lvPending");
+                string[] copied = new[] { "b10.wav", "b2.wav" }.Select(f => TestAudio.Tone(Path.Combine(Path.GetDirectoryName(output), f), 0.2)).ToArray();
+                string uris = Path.Combine(TestAudio.NewFolder(), "uris.txt");
+                File.WriteAllText(uris, string.Concat(copied.Select(f => new System.Uri(f).AbsoluteUri + "\r\n")));
+                TestAudio.Run("sh", $"-c \"xclip -selection clipboard -t text/uri-list -i '{uris}' > /dev/null 2>&1\"");
+                TestAudio.Call(form, "HandleListViewShortcuts", lvPending, new KeyEventArgs(Keys.Control | Keys.V));
+                Assert.Equal(new[] { "b2.wav", "b10.wav" }, lvPending.Items.Cast<ListViewItem>().Select(i => i.Text));
+
+                // Ctrl+C on the processed list, then Ctrl+V on the input list, hands the file over.
                 TestAudio.Call(form, "HandleListViewShortcuts", lvProcessed, new KeyEventArgs(Keys.Control | Keys.C));
                 TestAudio.Call(form, "HandleListViewShortcuts", lvPending, new KeyEventArgs(Keys.Control | Keys.V));
-                Assert.Equal(renamed, lvPending.Items[0].SubItems[1].Text);
+                Assert.Equal(renamed, lvPending.Items[2].SubItems[1].Text);
 
                 dialogs.Answer = DialogResult.Yes;
 
