@@ -252,10 +252,11 @@ namespace Mp3Announcer
                 // 暂停前滑行至 0
                 Bass.ChannelSlideAttribute(_stream, ChannelAttribute.Volume, 0f, 300);
                 // The pause waits for the 300 ms fade to finish and runs on a pool thread; the
-                // check skips it if the stream was stopped meanwhile.
+                // check skips it if the stream was stopped or replaced meanwhile.
+                int pausingStream = _stream;
                 Task.Delay(300).ContinueWith(_ =>
                 {
-                    if (_stream != 0 && Bass.ChannelIsActive(_stream) == PlaybackState.Playing)
+                    if (_stream == pausingStream && Bass.ChannelIsActive(_stream) == PlaybackState.Playing)
                     {
                         Bass.ChannelPause(_stream);
                     }
@@ -308,6 +309,12 @@ namespace Mp3Announcer
                 Bass.ChannelStop(_stream);
                 Bass.StreamFree(_stream);
                 _stream = 0;
+                _decodeStream = 0;
+            }
+            else if (_decodeStream != 0)
+            {
+                // A decode stream whose tempo stream was never created is freed on its own.
+                Bass.StreamFree(_decodeStream);
                 _decodeStream = 0;
             }
         }

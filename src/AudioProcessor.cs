@@ -77,13 +77,13 @@ namespace Mp3Announcer
                 // 1. 确定输出格式和文件名
                 string outputExt;
                 // Values 1 to 3 choose a fixed format. Any other value keeps the input's
-                // extension, which is lower-cased.
+                // extension, which is lower-cased; an input that no encoder below writes gets MP3.
                 switch (config.ExportFormat)
                 {
                     case 1: outputExt = ".mp3"; break;
                     case 2: outputExt = ".wav"; break;
                     case 3: outputExt = ".flac"; break;
-                    default: outputExt = inputExtension; break;
+                    default: outputExt = inputExtension == ".wav" || inputExtension == ".flac" ? inputExtension : ".mp3"; break;
                 }
 
                 string prefix = filePrefixSequence;

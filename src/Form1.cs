@@ -393,6 +393,7 @@ namespace Mp3Announcer
             deviceForm.Controls.Add(lb);
             deviceForm.Controls.Add(btnOk);
             deviceForm.ShowDialog();
+            deviceForm.Dispose();
         }
 
         /// <summary>
@@ -1714,10 +1715,11 @@ namespace Mp3Announcer
             }));
 
             // 5. 收尾
-            if (!_processCts.Token.IsCancellationRequested)
+            if (!_processCts.Token.IsCancellationRequested && !config.PromptClearListAfterProcess)
             {
                 // The input list is cleared only after a run that was not cancelled, so a
-                // cancelled batch can be started again from the same list.
+                // cancelled batch can be started again from the same list. With the prompt on,
+                // the prompt's answer decides.
                 lvPending.Items.Clear();
             }
 
@@ -2287,6 +2289,8 @@ namespace Mp3Announcer
             progressBarCopy.Value = 0;
 
             var items = lvPending.Items.Cast<ListViewItem>().ToList();
+            List<string> tempPaths = new List<string>();
+            string tempExtDir = null;
 
             try
             {
@@ -2300,10 +2304,9 @@ namespace Mp3Announcer
                     // the same drive as the files. The random eight-character suffix keeps it from
                     // clashing with an existing folder. The confirm box asks for all files to be
                     // on one drive for this reason.
-                    string tempExtDir = Path.Combine(firstFileBaseDir, ".temp_fast_sort_" + Guid.NewGuid().ToString("N").Substring(0, 8));
+                    tempExtDir = Path.Combine(firstFileBaseDir, ".temp_fast_sort_" + Guid.NewGuid().ToString("N").Substring(0, 8));
                     Directory.CreateDirectory(tempExtDir);
 
-                    List<string> tempPaths = new List<string>();
                     int progress = 0;
 
                     for (int i = 0; i < items.Count; i++)
@@ -2369,6 +2372,14 @@ namespace Mp3Announcer
             }
             catch (Exception ex)
             {
+                // Files already moved into the temporary folder go back to their own paths where
+                // they can, and the folder is removed once it is empty.
+                for (int i = 0; i < tempPaths.Count; i++)
+                {
+                    string realPath = items[i].SubItems[1].Text;
+                    if (File.Exists(tempPaths[i]) && !File.Exists(realPath)) try { File.Move(tempPaths[i], realPath); } catch { }
+                }
+                if (tempExtDir != null) try { Directory.Delete(tempExtDir); } catch { }
                 MessageBox.Show($"秒排过程中发生错误 (请确保未跨盘符操作或文件被占用):\n{ex.Message}", "致命错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 lblCopyStatus.Text = "状态: 发生错误。";
             }

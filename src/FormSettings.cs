@@ -420,6 +420,8 @@ namespace Mp3Announcer
                 tagsList.Add(item.ToString());
             }
             config.AttributeTags = string.Join(",", tagsList);
+            // A legacy AttributeText was loaded into the list above, so it is saved there or removed.
+            config.AttributeText = "";
 
             config.ExportFormat = cmbExportFormat.SelectedIndex;
             config.FileNamingFormat = cmbFileNamingFormat.SelectedIndex;

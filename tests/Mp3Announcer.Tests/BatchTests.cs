@@ -27,14 +27,19 @@ namespace Mp3Announcer.Tests
             config.EnableMp3Gain = true;
             config.StandaloneDirectoryIntro = true;
             config.AnnouncementTemplate = "{FileSeq} {FileName}";
+            config.PromptClearListAfterProcess = true;
             string dir = TestAudio.NewFolder(), outDir = TestAudio.NewFolder();
             string input = TestAudio.Tone(Path.Combine(dir, "第一章", "song.mp3"), 2);
 
             TestAudio.WithMainWindow(form =>
             {
+                var captions = TestAudio.AnswerDialogs(form, DialogResult.Cancel).Captions;
                 StartProcessing(form, new[] { input }, dir, outDir);
                 var row = TestAudio.Field<ListView>(form, "lvProcessed").Items[0];
                 Assert.Equal("成功", row.SubItems[1].Text);
+                // Cancel in the end-of-run prompt keeps the input list.
+                Assert.Contains("任务完成", captions);
+                Assert.Single(TestAudio.Field<ListView>(form, "lvPending").Items);
             });
             string output = Path.Combine(outDir, "第一章", "001 song.mp3");
             Assert.Equal("mp3", TestAudio.Run("soxi", $"-t \"{output}\""));
@@ -95,6 +100,12 @@ namespace Mp3Announcer.Tests
             TestAudio.Run("sox", $"-n -r 44100 -c 2 -e floating-point -b 32 \"{floatInput}\" synth 1 sine 440");
             output = await AudioProcessor.ProcessAudioAsync(floatInput, dir, config, "一", "002");
             Assert.Equal("24", TestAudio.Run("soxi", $"-b \"{output}\""));
+
+            // Keeping the original format, an input none of the encoders writes becomes MP3.
+            config.ExportFormat = 0;
+            string oggInput = TestAudio.Tone(Path.Combine(dir, "in.ogg"), 1);
+            output = await AudioProcessor.ProcessAudioAsync(oggInput, dir, config, "一", "003");
+            Assert.Equal("mp3", TestAudio.Run("soxi", $"-t \"{output}\""));
         }
 
         [Fact]

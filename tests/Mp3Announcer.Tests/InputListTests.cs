@@ -91,6 +91,15 @@ namespace Mp3Announcer.Tests
                 TestAudio.Pump(() => captions.Contains("秒排成功"));
                 Assert.All(files, f => Assert.True(File.Exists(f)));
                 Assert.Single(Directory.GetDirectories(dir));
+
+                // A move that fails (here a name too long for the temporary folder) puts the
+                // files already moved back where they were.
+                string longName = TestAudio.Tone(Path.Combine(dir, new string('x', 247) + ".wav"), 0.2);
+                TestAudio.Call(form, "AddFilesToList", new[] { longName }, dir);
+                TestAudio.Call(form, "btnFastSort_Click", null, null);
+                TestAudio.Pump(() => captions.Contains("致命错误"));
+                Assert.All(files.Concat(new[] { longName }), f => Assert.True(File.Exists(f)));
+                Assert.Single(Directory.GetDirectories(dir));
             });
         }
     }

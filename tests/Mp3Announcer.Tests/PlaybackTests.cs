@@ -45,6 +45,11 @@ namespace Mp3Announcer.Tests
                 TestAudio.Pump(() => player.IsPaused);
                 Key(form, Keys.Space);
                 Assert.True(player.IsPlaying);
+                // A new start within the pause's 300 ms fade is not paused by it.
+                Key(form, Keys.Space);
+                Key(form, Keys.Enter);
+                System.Threading.Thread.Sleep(500);
+                Assert.True(player.IsPlaying);
 
                 Assert.Equal("播放速度: 1.1x", Key(form, Keys.Control | Keys.OemCloseBrackets));
                 Assert.Equal("音调: -1 半音", Key(form, Keys.Control | Keys.Shift | Keys.OemOpenBrackets));
