@@ -166,8 +166,8 @@ namespace Mp3Announcer
         /// </summary>
         private void chkAppendContent_CheckedChanged(object sender, EventArgs e)
         {
-            bool isCustom = (cmbAnnouncementPreset.SelectedIndex == 9);
-            txtCustomAnnouncement.Enabled = chkAppendContent.Checked && !isCustom;
+            bool isNone = (cmbAnnouncementPreset.SelectedIndex == 9);
+            txtCustomAnnouncement.Enabled = chkAppendContent.Checked && !isNone;
         }
 
         private void chkEnableWatermark_CheckedChanged(object sender, EventArgs e)
@@ -177,15 +177,12 @@ namespace Mp3Announcer
             numWatermarkVolume.Enabled = chkEnableWatermark.Checked;
         }
 
-        /// <summary>
-        /// Like chkAppendContent_CheckedChanged, this tests index 9, the no-announcement preset.
-        /// </summary>
         private void chkAnnounceAttribute_CheckedChanged(object sender, EventArgs e)
         {
-            bool isCustom = (cmbAnnouncementPreset.SelectedIndex == 9);
-            cmbAttributeTag.Enabled = chkAnnounceAttribute.Checked && !isCustom;
-            btnAddTag.Enabled = chkAnnounceAttribute.Checked && !isCustom;
-            btnRemoveTag.Enabled = chkAnnounceAttribute.Checked && !isCustom;
+            bool isNone = (cmbAnnouncementPreset.SelectedIndex == 9);
+            cmbAttributeTag.Enabled = chkAnnounceAttribute.Checked && !isNone;
+            btnAddTag.Enabled = chkAnnounceAttribute.Checked && !isNone;
+            btnRemoveTag.Enabled = chkAnnounceAttribute.Checked && !isNone;
         }
 
         private void btnAddTag_Click(object sender, EventArgs e)
