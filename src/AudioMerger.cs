@@ -51,8 +51,7 @@ namespace Mp3Announcer
                             else
                             {
                                 long length = new FileInfo(inputFiles[0]).Length;
-                                TimeSpan time = r.TotalTime;
-                                double seconds = time.TotalSeconds;
+                                double seconds = r.TotalTime.TotalSeconds;
                                 if (seconds > 0)
                                 {
                                     // Average bitrate from file size, e.g. 5,760,000 bytes over
@@ -355,8 +354,7 @@ namespace Mp3Announcer
                     else if (ext == ".mp3")
                     {
                         long length = new FileInfo(inputFile).Length;
-                        TimeSpan time = reader.TotalTime;
-                        double seconds = time.TotalSeconds;
+                        double seconds = reader.TotalTime.TotalSeconds;
                         if (seconds > 0)
                         {
                             origBitrateK = (int)Math.Round((length * 8.0 / seconds) / 1000.0);
@@ -425,7 +423,7 @@ namespace Mp3Announcer
                         currentTotalBytes += bytesToWrite;
                         fileIndex++;
 
-                        string aWav = null;
+                        string fadedWav = null;
                         try
                         {
                             string fileToConvert = splitWav;
@@ -433,13 +431,13 @@ namespace Mp3Announcer
                             // Both ends of every part are faded. The faded copy is always 16-bit.
                             if (fadeInOut && fadeDuration > 0)
                             {
-                                aWav = Path.Combine(tempDir, Guid.NewGuid().ToString() + "_faded.wav");
-                                using (var fWriter = new WaveFileReader(splitWav))
+                                fadedWav = Path.Combine(tempDir, Guid.NewGuid().ToString() + "_faded.wav");
+                                using (var splitReader = new WaveFileReader(splitWav))
                                 {
-                                    var fadedProvider = new TrackFaderSampleProvider(fWriter.ToSampleProvider(), fWriter.TotalTime.TotalSeconds, fadeDuration, fadeDuration);
-                                    WaveFileWriter.CreateWaveFile16(aWav, fadedProvider);
+                                    var fadedProvider = new TrackFaderSampleProvider(splitReader.ToSampleProvider(), splitReader.TotalTime.TotalSeconds, fadeDuration, fadeDuration);
+                                    WaveFileWriter.CreateWaveFile16(fadedWav, fadedProvider);
                                 }
-                                fileToConvert = aWav;
+                                fileToConvert = fadedWav;
                             }
 
                             if (ext == ".mp3")
@@ -465,7 +463,7 @@ namespace Mp3Announcer
                         finally
                         {
                             // Temp files are deleted per part, so at most two exist at any time.
-                            if (aWav != null && File.Exists(aWav)) File.Delete(aWav);
+                            if (fadedWav != null && File.Exists(fadedWav)) File.Delete(fadedWav);
                             if (File.Exists(splitWav)) File.Delete(splitWav);
                         }
                     }
@@ -520,8 +518,7 @@ namespace Mp3Announcer
                         // The bitrate is estimated from the main file whatever its extension, then
                         // clamped to 32 to 320.
                         long length = new FileInfo(inputFile).Length;
-                        TimeSpan time = mainWave.TotalTime;
-                        double seconds = time.TotalSeconds;
+                        double seconds = mainWave.TotalTime.TotalSeconds;
                         if (seconds > 0)
                         {
                             targetBitrateForMp3 = (int)Math.Round((length * 8.0 / seconds) / 1000.0);
@@ -530,7 +527,7 @@ namespace Mp3Announcer
                         }
                     }
 
-                    List<ISampleProvider> introProviders = new List<ISampleProvider>();
+                    List<ISampleProvider> introAndMainProviders = new List<ISampleProvider>();
 
                     if (!string.IsNullOrEmpty(introFile) && File.Exists(introFile))
                     {
@@ -550,15 +547,14 @@ namespace Mp3Announcer
                             double fOut = introFadeOut ? introFadeDuration : 0;
                             introProvider = new TrackFaderSampleProvider(introProvider, dur, fIn, fOut);
                         }
-                        introProviders.Add(introProvider);
+                        introAndMainProviders.Add(introProvider);
                     }
 
                     ISampleProvider mainProvider = AudioProcessor.GetStandardizedProvider(mainWave, targetSampleRate, targetChannels);
-                    // Despite its name, this list holds the intro first and then the main track.
-                    introProviders.Add(mainProvider);
+                    introAndMainProviders.Add(mainProvider);
 
                     List<ISampleProvider> allProviders = new List<ISampleProvider>();
-                    allProviders.AddRange(introProviders);
+                    allProviders.AddRange(introAndMainProviders);
 
                     if (!string.IsNullOrEmpty(outroFile) && File.Exists(outroFile))
                     {
@@ -690,8 +686,7 @@ namespace Mp3Announcer
                     else if (ext == ".mp3")
                     {
                         long length = new FileInfo(inputFile).Length;
-                        TimeSpan time = reader.TotalTime;
-                        double seconds = time.TotalSeconds;
+                        double seconds = reader.TotalTime.TotalSeconds;
                         if (seconds > 0)
                         {
                             origBitrateK = (int)Math.Round((length * 8.0 / seconds) / 1000.0);
@@ -745,20 +740,20 @@ namespace Mp3Announcer
                         
                         currentTotalBytes += bytesToWrite;
 
-                        string aWav = null;
+                        string fadedWav = null;
                         try
                         {
                             string fileToConvert = splitWav;
 
                             if (fadeInOut && fadeDuration > 0)
                             {
-                                aWav = Path.Combine(tempDir, Guid.NewGuid().ToString() + "_faded.wav");
-                                using (var fWriter = new WaveFileReader(splitWav))
+                                fadedWav = Path.Combine(tempDir, Guid.NewGuid().ToString() + "_faded.wav");
+                                using (var splitReader = new WaveFileReader(splitWav))
                                 {
-                                    var fadedProvider = new TrackFaderSampleProvider(fWriter.ToSampleProvider(), fWriter.TotalTime.TotalSeconds, fadeDuration, fadeDuration);
-                                    WaveFileWriter.CreateWaveFile16(aWav, fadedProvider);
+                                    var fadedProvider = new TrackFaderSampleProvider(splitReader.ToSampleProvider(), splitReader.TotalTime.TotalSeconds, fadeDuration, fadeDuration);
+                                    WaveFileWriter.CreateWaveFile16(fadedWav, fadedProvider);
                                 }
-                                fileToConvert = aWav;
+                                fileToConvert = fadedWav;
                             }
 
                             if (ext == ".mp3")
@@ -783,7 +778,7 @@ namespace Mp3Announcer
                         }
                         finally
                         {
-                            if (aWav != null && File.Exists(aWav)) File.Delete(aWav);
+                            if (fadedWav != null && File.Exists(fadedWav)) File.Delete(fadedWav);
                             if (File.Exists(splitWav)) File.Delete(splitWav);
                         }
                     }
