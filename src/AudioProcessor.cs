@@ -141,25 +141,25 @@ namespace Mp3Announcer
                 try
                 {
                     // 读取输入音频文件
-                    WaveStream mp3Reader;
+                    WaveStream inputReader;
                     // Media Foundation is tried first for compressed formats. If it throws for any
                     // reason, the file is reopened as plain WAV, and an exception from that
                     // attempt is the one the caller sees.
                     try {
-                        mp3Reader = new MediaFoundationReader(inputFile);
+                        inputReader = new MediaFoundationReader(inputFile);
                     } catch {
-                        mp3Reader = new WaveFileReader(inputFile);
+                        inputReader = new WaveFileReader(inputFile);
                     }
-                    resources.Add(mp3Reader);
+                    resources.Add(inputReader);
 
-                    double totalDuration = mp3Reader.TotalTime.TotalSeconds;
-                    int sampleRate = mp3Reader.WaveFormat.SampleRate;
+                    double totalDuration = inputReader.TotalTime.TotalSeconds;
+                    int sampleRate = inputReader.WaveFormat.SampleRate;
                     // A WAV export with a chosen sample rate is resampled to it.
                     if (config.ExportFormat == 2 && config.Mp3SampleRate > 0) sampleRate = config.Mp3SampleRate;
                     // SmallSpeakerMode 强制设置为单声道
-                    int channels = config.SmallSpeakerMode ? 1 : mp3Reader.WaveFormat.Channels;
+                    int channels = config.SmallSpeakerMode ? 1 : inputReader.WaveFormat.Channels;
                     
-                    int inputBits = mp3Reader.WaveFormat.BitsPerSample;
+                    int inputBits = inputReader.WaveFormat.BitsPerSample;
                     // Compressed sources can report 0 bits per sample. Those are written as
                     // 16-bit.
                     if (inputBits <= 0) inputBits = 16;
@@ -209,7 +209,7 @@ namespace Mp3Announcer
                     token.ThrowIfCancellationRequested();
 
                     // 创建主音频的 Provider (底层)
-                    ISampleProvider mainMixerProvider = GetStandardizedProvider(mp3Reader, sampleRate, channels);
+                    ISampleProvider mainMixerProvider = GetStandardizedProvider(inputReader, sampleRate, channels);
 
                     // 如果有水印，将其叠加 (叠加层)
                     if (watermarkTtsPath != null)
