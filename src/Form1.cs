@@ -129,11 +129,11 @@ namespace Mp3Announcer
                 return true;
             }
 
-            // ===== 新增功能: 独立设备切换快捷键 =====
+            // ===== 独立设备切换快捷键 =====
             if (keyData == (Keys.F8 | Keys.Control)) { CyclePlaybackDevice(forward: true); return true; }   // Ctrl+F8
             if (keyData == (Keys.F9 | Keys.Control)) { CyclePlaybackDevice(forward: false); return true; }  // Ctrl+F9
 
-            // ===== 新增功能: 切换自动播放模式 =====
+            // ===== 切换自动播放模式 =====
             if (keyData == (Keys.P | Keys.Shift | Keys.Control))
             {
                 // Ctrl+Shift+P is matched exactly, so it does not trigger the Ctrl+P settings
@@ -142,7 +142,7 @@ namespace Mp3Announcer
                 lblStatus.Text = _autoPlayEnabled ? "自动播放模式已开启 (Ctrl+Shift+P 关闭)" : "自动播放模式已关闭";
                 return true;
             }
-            // ===== 新增功能: 切换报幕预览模式 =====
+            // ===== 切换报幕预览模式 =====
             if (keyData == (Keys.V | Keys.Shift | Keys.Control))
             {
                 _announcePreviewMode = !_announcePreviewMode;
@@ -171,7 +171,7 @@ namespace Mp3Announcer
             ListView activeLv = null;
             if (lvPending.Focused) activeLv = lvPending;
             else if (lvProcessed.Focused) activeLv = lvProcessed;
-            // ===== 新增功能: 播放速度调整 =====
+            // ===== 播放速度调整 =====
             if (keyData == (Keys.OemCloseBrackets | Keys.Control))
             {
                 AudioPlayer.Instance.Speed += 0.1f;
@@ -184,7 +184,7 @@ namespace Mp3Announcer
                 lblStatus.Text = $"播放速度: {AudioPlayer.Instance.Speed:F1}x";
                 return true;
             }
-            // ===== 新增功能: 播放音调调整 =====
+            // ===== 播放音调调整 =====
             if (keyData == (Keys.OemCloseBrackets | Keys.Shift | Keys.Control))
             {
                 AudioPlayer.Instance.Pitch += 1.0f;
@@ -198,7 +198,7 @@ namespace Mp3Announcer
                 lblStatus.Text = $"音调: {AudioPlayer.Instance.Pitch:+#;-#;0} 半音";
                 return true;
             }
-            // ===== 新增功能: 速度和音调重置 =====
+            // ===== 速度和音调重置 =====
             if (keyData == (Keys.D0 | Keys.Control) || keyData == (Keys.NumPad0 | Keys.Control))
             {
                 AudioPlayer.Instance.Speed = 1.0f;
@@ -214,7 +214,6 @@ namespace Mp3Announcer
                 // change the volume even when idle.
                 if (AudioPlayer.Instance.IsPlaying || AudioPlayer.Instance.IsPaused || keyData == (Keys.Up | Keys.Control) || keyData == (Keys.Down | Keys.Control))
                 {
-                    // ===== 增加新增功能快捷键 =====
                     // 1. 空格：暂停/继续 (Play/Pause)
                     if (keyData == Keys.Space)
                     {
@@ -268,7 +267,7 @@ namespace Mp3Announcer
                 }
             }
 
-            // ===== 新增功能: 回车打开列表项 (Enter) =====
+            // ===== 回车打开列表项 (Enter) =====
             if (keyData == Keys.Enter)
             {
                 if (activeLv == null)
@@ -572,7 +571,7 @@ namespace Mp3Announcer
         {
             var tcs = new TaskCompletionSource<bool>();
 
-            // 更新处理：干净地管理 handler 引用
+            // 干净地管理 handler 引用
             if (_currentSpeakHandler != null)
             {
                 try { _previewSynth.SpeakCompleted -= _currentSpeakHandler; } catch { }
@@ -719,12 +718,12 @@ namespace Mp3Announcer
             string filePath;
             if (lv == lvProcessed)
             {
-                // 输出列表：使用新的辅助方法
+                // 输出列表：从已处理列表项获取完整路径
                 filePath = GetFilePathFromLvProcessedItem(lv.SelectedItems[0]);
             }
             else
             {
-                // 输入列表：SubItems[1]为完整路径（保持原逻辑）
+                // 输入列表：SubItems[1]为完整路径
                 filePath = lv.SelectedItems[0].SubItems[1].Text;
             }
 
@@ -1445,10 +1444,10 @@ namespace Mp3Announcer
                 // Preset 9 is the no-announcement mode, so no intro is made then.
                 if (config.StandaloneDirectoryIntro && config.AnnouncementPresetIndex != 9)
                 {
-                    string dirKey2 = currentOutputFolder.ToLower();
-                    if (!generatedIntros.Contains(dirKey2))
+                    string introDirKey = currentOutputFolder.ToLower();
+                    if (!generatedIntros.Contains(introDirKey))
                     {
-                        generatedIntros.Add(dirKey2);
+                        generatedIntros.Add(introDirKey);
                         string introFileName = "0000_" + dirName + ".mp3";
                         string introFile = Path.Combine(currentOutputFolder, introFileName);
                         string introText = "现在为您播放：" + dirName;
@@ -1635,20 +1634,20 @@ namespace Mp3Announcer
                             string announceFileName = args.FilePrefix + "_报幕" + ext;
                             string announceFilePath = Path.Combine(args.OutputFolder, announceFileName);
 
-                            string finalAn = args.AnnounceText;
+                            string finalAnnounceText = args.AnnounceText;
                             if (!string.IsNullOrWhiteSpace(config.CustomAnnouncement))
                             {
-                                finalAn = config.CustomAnnouncement + " " + finalAn;
+                                finalAnnounceText = config.CustomAnnouncement + " " + finalAnnounceText;
                             }
 
                             if (config.AnnounceExtension)
                             {
-                                finalAn += $" 点 {ext.TrimStart('.')}";
+                                finalAnnounceText += $" 点 {ext.TrimStart('.')}";
                             }
 
                             if (config.AnnounceDuration && args.InputDurationSeconds > 0)
                             {
-                                finalAn += $"，时长：{Mp3Announcer.AudioProcessor.FormatDurationChinese(args.InputDurationSeconds)}";
+                                finalAnnounceText += $"，时长：{Mp3Announcer.AudioProcessor.FormatDurationChinese(args.InputDurationSeconds)}";
                             }
 
                             if (config.AnnounceAttribute)
@@ -1656,21 +1655,20 @@ namespace Mp3Announcer
                                 string attr = !string.IsNullOrWhiteSpace(config.AttributeTags)
                                     ? config.AttributeTags.Split(',')[0]
                                     : config.AttributeText;
-                                if (!string.IsNullOrWhiteSpace(attr)) finalAn += $"，{attr}";
+                                if (!string.IsNullOrWhiteSpace(attr)) finalAnnounceText += $"，{attr}";
                             }
 
                             await Mp3Announcer.AudioProcessor.GenerateStandaloneAnnouncementAsync(
-                                announceFilePath, finalAn, config, fileProgress, _processCts.Token);
+                                announceFilePath, finalAnnounceText, config, fileProgress, _processCts.Token);
                         }
                     }
                     else
                     {
-                        // 原有模式1：单独处理
-                        string resultPath = await Mp3Announcer.AudioProcessor.ProcessAudioAsync(
+                        // 模式1：单独处理
+                        outPath = await Mp3Announcer.AudioProcessor.ProcessAudioAsync(
                             args.InputFile, args.OutputFolder, config,
                             args.AnnounceText, args.FilePrefix, args.InputDurationSeconds,
                             fileProgress, _processCts.Token);
-                        outPath = resultPath;
                     }
 
                     // The row is filled only once the file is done. Tag and column 2 both hold the
